@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class Scale_Animation : MonoBehaviour
+{
+    public Vector3 directions;
+    public float pulse_scale;
+    public float pulse_speed;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+
+    void FixedUpdate()
+    {
+        // PingPong gives a triangle wave from 0 to 1, not a sine; the scale swings from 1 to
+        // 1+pulse_scale on each axis weighted by directions.
+        float sinusValue = Mathf.PingPong(Time.time * pulse_speed, 1f) * pulse_scale;
+        transform.localScale = new Vector3((1f + (sinusValue * directions.x)), (1f + (sinusValue * directions.y)), (1f + ((sinusValue * directions.z))));
+    }
+}
