@@ -48,8 +48,9 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < cars.Length; i++)
         {
             // Destroy takes effect at the end of the frame, so the old cars still exist when new
-            // ones are made.
-            Destroy(cars[i]);
+            // ones are made. The UI's preview car carries the tag too and stays.
+            if (cars[i] != FindObjectOfType<UI>().preview_car)
+                Destroy(cars[i]);
         }
 
         //Place cars
