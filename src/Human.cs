@@ -87,10 +87,11 @@ public class Human : MonoBehaviour
                             // of viewing remain.
                             if (!buy_check && car_timer < 3)
                             {
-                                // To sell, the roll must be under 1, the price must be under
+                                // To sell, the car must stand on a lot (not the UI's preview car),
+                                // the roll must be under 1, the price must be under
                                 // condition*50000, and the human must afford it. Higher rarity and
                                 // condition shrink the roll's range.
-                                if (Random.Range(0.0f, 5.0f / (1f + selected_car.GetComponent<Car>().rarity) / (1 + selected_car.GetComponent<Car>().condition)) < 1f && selected_car.GetComponent<Car>().condition * 50000 > selected_car.GetComponent<Car>().price && balance >= selected_car.GetComponent<Car>().price)
+                                if (selected_car != FindObjectOfType<UI>().preview_car && Random.Range(0.0f, 5.0f / (1f + selected_car.GetComponent<Car>().rarity) / (1 + selected_car.GetComponent<Car>().condition)) < 1f && selected_car.GetComponent<Car>().condition * 50000 > selected_car.GetComponent<Car>().price && balance >= selected_car.GetComponent<Car>().price)
                                 {
                                     FindObjectOfType<UI>().AddedMoney(selected_car.GetComponent<Car>().price);
                                     PlayerPrefs.SetInt("Cash", PlayerPrefs.GetInt("Cash") + selected_car.GetComponent<Car>().price);
@@ -112,6 +113,7 @@ public class Human : MonoBehaviour
                         selected_car = cars[Random.Range(0, cars.Length)];
                         // Later cars get 10 to 20 seconds, not rarity-based time.
                         car_timer = Random.Range(10, 20);
+                        buy_check = false;
                     }
                 }
                 else
@@ -119,6 +121,7 @@ public class Human : MonoBehaviour
                     cars = GameObject.FindGameObjectsWithTag("Car");
                     selected_car = cars[Random.Range(0, cars.Length)];
                     car_timer = Random.Range(10, 20);
+                    buy_check = false;
                 }
             }
             else

@@ -240,6 +240,25 @@ public class GameTests
     }
 
     [Fact]
+    public void A_customer_never_buys_the_preview_car_and_rolls_again_at_each_new_car()
+    {
+        Car car = Park(0, 10000, 1, 4);
+        Click(1);
+        Human human = Customer();
+        human.balance = 100000;
+        (human.selected_car, human.car_timer, human.transform.position) = (ui.preview_car, 4, ui.preview_car.transform.position);
+        Do("run 100");
+        Assert.True(Cash == 5000 && ui.preview_car != null);
+        Do("press UI.CloseCarDialog");
+        (human.selected_car, human.buy_check, human.car_timer) = (car.gameObject, true, 0);
+        Do("run 1");
+        (human.car_timer, human.transform.position) = (4, car.transform.position);
+        for (int i = 0; i < 200 && human != null; i++)
+            Do("run 1");
+        Assert.Equal(15000, Cash);
+    }
+
+    [Fact]
     public void A_customer_whose_life_ran_out_leaves_by_its_exit()
     {
         Park(0, 10000, 0.2f, 0);
