@@ -13,9 +13,9 @@ public class Scale_Animation : MonoBehaviour
 
     void FixedUpdate()
     {
-        // PingPong gives a triangle wave from 0 to 1, not a sine; the scale swings from 1 to
-        // 1+pulse_scale on each axis weighted by directions.
-        float sinusValue = Mathf.PingPong(Time.time * pulse_speed, 1f) * pulse_scale;
-        transform.localScale = new Vector3((1f + (sinusValue * directions.x)), (1f + (sinusValue * directions.y)), (1f + ((sinusValue * directions.z))));
+        // PingPong gives a triangle wave from 0 to 1; the scale swings from 1 to 1+pulse_scale on
+        // each axis weighted by directions.
+        float pulse = Mathf.PingPong(Time.time * pulse_speed, 1f) * pulse_scale;
+        transform.localScale = new Vector3((1f + (pulse * directions.x)), (1f + (pulse * directions.y)), (1f + (pulse * directions.z)));
     }
 }
