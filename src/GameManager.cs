@@ -32,10 +32,10 @@ public class GameManager : MonoBehaviour
     void SetResolution()
     {
         // Keeps the monitor's aspect ratio at 1280 pixels wide; a 1920x1080 screen gives 1280x720.
-        Vector2 defaultAspectRatio = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
-        float aspectRatio = defaultAspectRatio.x / defaultAspectRatio.y;
-        Vector2 factor = new Vector2(1280, 1280 / aspectRatio);
-        Screen.SetResolution((int)factor.x, (int)factor.y, true);
+        Vector2 monitor = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
+        float aspectRatio = monitor.x / monitor.y;
+        Vector2 resolution = new Vector2(1280, 1280 / aspectRatio);
+        Screen.SetResolution((int)resolution.x, (int)resolution.y, true);
     }
 
     /// <summary>
